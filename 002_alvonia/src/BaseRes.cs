@@ -274,6 +274,22 @@ namespace alvonia
         public List<currentMeeting> meetings { get; set; }
     }
 
+    public class currentMeeting
+    {
+    }
+
+    public class ScheduledRes
+    {
+        public bool status { get; set; }
+        public string emailBody { get; set; }
+        public ScheduledData data { get; set; }
+    }
+
+    public class ScheduledData
+    {
+        public string joinURL { get; set; }
+    }
+
     public class updateUserLanguage
     {
         public string contractRef { get; set; }

@@ -660,7 +660,7 @@ namespace alvonia
             internetResponse response = new internetResponse();
             try
             {
-                bool hasInternetAccess = await IsUrlReachable("https://dallatec.zoom.us");
+                bool hasInternetAccess = await IsUrlReachable(Settings.Default.internetCheckUrl);
                 if(hasInternetAccess)
                 {
                     response.status = true;

@@ -1104,8 +1104,8 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
                     }
                     else
                     {
-                        Dayweek = Convert.ToInt32(this.cmbMonthWeek.Text);
-                        dayweekday = Convert.ToInt32(this.cmbMonthWeekDay.Text);
+                        Dayweek = (int)this.cmbMonthWeek.SelectedValue;
+                        dayweekday = (int)this.cmbMonthWeekDay.SelectedValue;
                     }
                 }
                
@@ -1458,9 +1458,9 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
        int type,
        bool use_pmi,
        bool host_video,
-       bool join_before_host,
        bool participant_video,
        bool waiting_room,
+       bool join_before_host,
        bool mute_upon_entry,
        string enddatetome,
        int repeatinterval,
@@ -1674,16 +1674,16 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
             {
                 Microsoft.Office.Interop.Outlook.RecurrencePattern recurrencePattern = appointment.GetRecurrencePattern();
 
-                switch (this.cmbRecurrence.Text)
+                switch ((int)this.cmbRecurrence.SelectedValue)
                 {
-                    case "Daily":
+                    case 1: // Daily
                         recurrencePattern.RecurrenceType = Microsoft.Office.Interop.Outlook.OlRecurrenceType.olRecursDaily;
                         break;
-                    case "Weekly":
+                    case 2: // Weekly
                         recurrencePattern.RecurrenceType = Microsoft.Office.Interop.Outlook.OlRecurrenceType.olRecursWeekly;
                         recurrencePattern.DayOfWeekMask = GetDayOfWeekMask();
                         break;
-                    case "Monthly":
+                    case 3: // Monthly
                         if (this.rbMonthDay.Checked)
                         {
                             recurrencePattern.RecurrenceType = Microsoft.Office.Interop.Outlook.OlRecurrenceType.olRecursMonthly;
@@ -1692,7 +1692,7 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
                         else
                         {
                             recurrencePattern.RecurrenceType = Microsoft.Office.Interop.Outlook.OlRecurrenceType.olRecursMonthNth;
-                            recurrencePattern.Instance = int.Parse(this.cmbMonthWeek.Text);
+                            recurrencePattern.Instance = (int)this.cmbMonthWeek.SelectedValue;
                             recurrencePattern.DayOfWeekMask = GetDayOfWeekMaskMonthly();
                         }
                         break;
@@ -1733,7 +1733,7 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
         
         private Microsoft.Office.Interop.Outlook.OlDaysOfWeek GetDayOfWeekMaskMonthly()
         {
-            int selectedIndex = Convert.ToInt32(this.cmbMonthWeekDay.Text);
+            int selectedIndex = (int)this.cmbMonthWeekDay.SelectedValue;
             // A number n from 1 to 7 becomes bit n-1 of OlDaysOfWeek: 1 gives olSunday (1), 7
             // gives olSaturday (64).
             return (Microsoft.Office.Interop.Outlook.OlDaysOfWeek)(1 << (selectedIndex - 1));
@@ -1745,10 +1745,10 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
             try
             {
                 var pingSender = new System.Net.NetworkInformation.Ping();
-                // An ICMP echo to a public DNS server. It blocks the calling thread, the UI thread
+                // An ICMP echo to the pingHost setting. It blocks the calling thread, the UI thread
                 // here, until a reply or the default timeout. A network that drops ICMP is
                 // reported as offline.
-                var reply = pingSender.Send("8.8.8.8"); // Google DNS
+                var reply = pingSender.Send(alvonia.Properties.Settings.Default.pingHost);
 
                 if (reply != null && reply.Status == System.Net.NetworkInformation.IPStatus.Success)
                 {

@@ -1,0 +1,22 @@
+using System.Drawing;
+using System.IO;
+
+namespace alvonia.Properties
+{
+    /// <summary>The add-in's art, embedded in the assembly.</summary>
+    internal static class Resources
+    {
+        internal static byte[] Logo => Read("alvonia.Logo.ico").ToArray();
+
+        internal static Image loading => Image.FromStream(Read("alvonia.loading.png"));
+
+        private static MemoryStream Read(string name)
+        {
+            var copy = new MemoryStream();
+            using (var stream = typeof(Resources).Assembly.GetManifestResourceStream(name))
+                stream.CopyTo(copy);
+            copy.Position = 0;
+            return copy;
+        }
+    }
+}
