@@ -26,9 +26,9 @@ namespace tests
         }
 
         /// <summary>
-        /// Signs in as the internal-plan user through LoginForm, then opens the schedule form from
-        /// the ribbon, fills it as the user would and presses Done. Returns the appointment lines
-        /// that the Outlook stand-in printed.
+        /// Signs in as the internal-plan user through LoginForm, which sets the UI language from
+        /// appLanguage, then opens the schedule form from the ribbon, fills it as the user would and
+        /// presses Done. Returns the appointment lines that the Outlook stand-in printed.
         /// </summary>
         private string[] Schedule(Action<MeetingSchedulerForm> fill)
         {
@@ -61,6 +61,7 @@ namespace tests
         public void WeeklyMeetingReachesTheServiceAndTheAppointmentWithItsDaysAndOptions()
         {
             DateTimePicker end = null;
+            Settings.Default.appLanguage = "en";
             var appointment = Schedule(form =>
             {
                 Ui.Field<ComboBox>(form, "cmbRecurrence").SelectedValue = 2;

@@ -5,7 +5,7 @@ namespace alvonia
 {
     public static class LogHelper
     {
-        public static readonly string LogPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "alvonia", "alvonia.log");
+        private static readonly string LogPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "alvonia", "alvonia.log");
 
         /// <summary>Appends a timestamped line to the log file; a failure to write is ignored.</summary>
         public static void WriteLog(string message)

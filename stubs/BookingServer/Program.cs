@@ -40,10 +40,10 @@ namespace BookingServer
         private readonly HttpListener listener = new HttpListener();
         private readonly int port;
 
-        public Server(int port, string usersFile = null)
+        public Server(int port)
         {
             this.port = port;
-            Users = JArray.Parse(File.ReadAllText(usersFile ?? Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "users.json"))).Cast<JObject>().ToList();
+            Users = JArray.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "users.json"))).Cast<JObject>().ToList();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
         }
 
