@@ -41,7 +41,11 @@ namespace tests
             Settings.Default["pingHost"] = "127.0.0.1";
             Settings.Default.tToken = "";
             Settings.Default.appLanguage = "es";
+        }
 
+        /// <summary>Once for the run: the art and the time zones don't change between tests.</summary>
+        static Service()
+        {
             Directory.SetCurrentDirectory(Path.GetDirectoryName(typeof(Service).Assembly.Location));
             foreach (var (file, folder) in new[] { ("Logo.png", "Dallatec Outlook AddIn"), ("Logo.ico", "ZalneRia") })
             {

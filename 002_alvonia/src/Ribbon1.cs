@@ -16,8 +16,7 @@ namespace alvonia
 
         public string GetCustomUI(string ribbonID)
         {
-            using (var stream = typeof(Ribbon1).Assembly.GetManifestResourceStream("alvonia.Ribbon1.xml"))
-            using (var reader = new StreamReader(stream))
+            using (var reader = new StreamReader(Resources.Read("alvonia.Ribbon1.xml")))
                 return reader.ReadToEnd();
         }
 
