@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Configuration.Install;
 using System.IO;
+using System.Linq;
 using Microsoft.Win32;
 
 namespace CustomActionCleanup
@@ -47,7 +48,7 @@ namespace CustomActionCleanup
                     DeleteKeyIfExists(RegistryHive.LocalMachine, key, logPath);
                 }
 
-                // 2. Remove VSTO trust cache (both hives, both views)
+                // 2. Remove this add-in's VSTO trust cache entries (both hives, both views)
                 string[] trustKeys = new[]
                 {
                     @"Software\Microsoft\VSTO\SolutionMetadata",
@@ -55,12 +56,12 @@ namespace CustomActionCleanup
                 };
                 foreach (var key in trustKeys)
                 {
-                    DeleteAllSubKeys(RegistryHive.CurrentUser, key, logPath);
-                    DeleteAllSubKeys(RegistryHive.LocalMachine, key, logPath);
+                    DeleteAllSubKeys(RegistryHive.CurrentUser, key, addinName, logPath);
+                    DeleteAllSubKeys(RegistryHive.LocalMachine, key, addinName, logPath);
                 }
 
-                // 3. Remove ClickOnce deployment cache
-                DeleteClickOnceCache(logPath);
+                // 3. Remove this add-in's entries from the ClickOnce deployment cache
+                DeleteClickOnceCache(addinName, logPath);
 
                 Log(logPath, "=== VSTO Add-in Cleanup Finished ===");
             }
@@ -118,11 +119,13 @@ namespace CustomActionCleanup
             }
         }
 
-        private void DeleteAllSubKeys(RegistryHive hive, string parentKeyPath, string logPath)
+        private void DeleteAllSubKeys(RegistryHive hive, string parentKeyPath, string addinName, string logPath)
         {
-            Log(logPath, $"Attempting to delete all subkeys under: {hive}\\{parentKeyPath}");
+            Log(logPath, $"Attempting to delete the add-in's subkeys under: {hive}\\{parentKeyPath}");
             // Unlike DeleteKeyIfExists, both views are always visited, even on a 32-bit OS, and
-            // the parent key itself is kept; only its children are removed.
+            // the parent key itself is kept; only the children whose name or one of whose values
+            // (such as the manifest Url) holds the add-in name are removed, so other add-ins keep
+            // their entries.
             foreach (RegistryView view in new[] { RegistryView.Registry64, RegistryView.Registry32 })
             {
                 try
@@ -143,6 +146,10 @@ namespace CustomActionCleanup
                         {
                             try
                             {
+                                bool ours = subKeyName.IndexOf(addinName, StringComparison.OrdinalIgnoreCase) >= 0;
+                                using (var subKey = parentKey.OpenSubKey(subKeyName))
+                                    ours |= subKey.GetValueNames().Any(v => Convert.ToString(subKey.GetValue(v)).IndexOf(addinName, StringComparison.OrdinalIgnoreCase) >= 0);
+                                if (!ours) continue;
                                 parentKey.DeleteSubKeyTree(subKeyName);
                                 Log(logPath, $"[SUCCESS] Deleted subkey: {hive} ({view})\\{parentKeyPath}\\{subKeyName}");
                             }
@@ -160,18 +167,21 @@ namespace CustomActionCleanup
             }
         }
 
-        private void DeleteClickOnceCache(string logPath)
+        private void DeleteClickOnceCache(string addinName, string logPath)
         {
             try
             {
-                // This removes the whole per-user ClickOnce store, not just this add-in's entries,
-                // so every ClickOnce app for the user loses its cached files.
+                // Only the folders and files in the per-user ClickOnce store whose names hold the
+                // add-in name are removed; other ClickOnce apps keep their cached files.
                 string clickOncePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), @"AppData\Local\Apps\2.0");
                 if (Directory.Exists(clickOncePath))
                 {
-                    Log(logPath, $"Deleting ClickOnce cache folder: {clickOncePath}");
-                    Directory.Delete(clickOncePath, true);
-                    Log(logPath, "[SUCCESS] ClickOnce cache deleted.");
+                    Log(logPath, $"Deleting the add-in's entries from ClickOnce cache folder: {clickOncePath}");
+                    foreach (var folder in Directory.GetDirectories(clickOncePath, $"*{addinName}*", SearchOption.AllDirectories))
+                        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+                    foreach (var file in Directory.GetFiles(clickOncePath, $"*{addinName}*", SearchOption.AllDirectories))
+                        File.Delete(file);
+                    Log(logPath, "[SUCCESS] ClickOnce cache entries deleted.");
                 }
                 else
                 {
