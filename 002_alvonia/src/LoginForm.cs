@@ -311,8 +311,8 @@ namespace alvonia
                                             ? code
                                             : "es-ES";
                     // Only a 200 from the language update leads to storing the profile. On false
-                    // nothing is saved, no message is shown, and the finally block just makes the
-                    // form usable again.
+                    // nothing is saved, the generic login error is shown, and the finally block
+                    // makes the form usable again.
                     bool userLangUpdated = await updateUserLanguageOnLogin(loginResponse.user.contractRef, loginResponse.user.zoomUserId, zoomLang, loginResponse.token);
                     if (userLangUpdated)
                     {
@@ -390,6 +390,11 @@ namespace alvonia
 
                             Close();
                         }
+                    }
+                    else
+                    {
+                        MaterialMessageBox.Show(LResources.Messages.LoginExceptionMsg, LResources.Title.Login,
+                                MessageBoxButtons.OK, MessageBoxIcon.Error, true, FlexibleMaterialForm.ButtonsPosition.Right);
                     }
                 }
                 else

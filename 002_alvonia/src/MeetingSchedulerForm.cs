@@ -67,6 +67,8 @@ namespace alvonia
         [DllImport("Gdi32.dll", EntryPoint = "CreateRoundRectRgn")]
         private static extern IntPtr CreateRoundRectRgn(
 int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse, int nHeightEllipse);
+        [DllImport("Gdi32.dll", EntryPoint = "DeleteObject")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         public MeetingSchedulerForm()
         {
@@ -110,8 +112,8 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
 
         private void SetupForm()
         {
-            // Any exception skips everything after it in this block. For example, a missing icon
-            // file at the fixed path below leaves the form without its panels and controls.
+            // Any exception skips everything after it in this block. A missing icon file at the
+            // fixed path below is only logged, so the form still gets its panels and controls.
             try
             {
                 Text = LResources.Title.Videoconferencia;
@@ -120,7 +122,8 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
                 FormBorderStyle = FormBorderStyle.FixedDialog;
                 StartPosition = FormStartPosition.CenterScreen;
                 MaximizeBox = false;
-                Icon = new Icon("C:/Program Files/Weldavex/ZalneRia/Images/Logo.ico");
+                try { Icon = new Icon("C:/Program Files/Weldavex/ZalneRia/Images/Logo.ico"); }
+                catch (Exception ex) { LogHelper.WriteLog($"SetupForm Icon Exception: {ex}"); }
                 headerPanel = new Panel
                 {
                     BackColor = Color.FromArgb(0, 132, 192),
@@ -1338,8 +1341,11 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
             };
             toaster.Controls.Add(messageLabel);
 
-            // Rounds the pop-up's corners with a 15-pixel ellipse.
-            toaster.Region = Region.FromHrgn(CreateRoundRectRgn(0, 0, toaster.Width, toaster.Height, 15, 15));
+            // Rounds the pop-up's corners with a 15-pixel ellipse. Region.FromHrgn copies the
+            // region, so the handle is freed at once.
+            IntPtr roundRegion = CreateRoundRectRgn(0, 0, toaster.Width, toaster.Height, 15, 15);
+            toaster.Region = Region.FromHrgn(roundRegion);
+            DeleteObject(roundRegion);
 
             System.Windows.Forms.Timer fadeTimer = new System.Windows.Forms.Timer { Interval = 50 };
             int fadeStep = 0;
@@ -1353,7 +1359,10 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
                     if (toaster.Opacity >= 1)
                     {
                         fadeStep = 1;
+                        // The timer is paused for the three-second hold, then fading out starts.
+                        fadeTimer.Stop();
                         await Task.Delay(3000);
+                        fadeTimer.Start();
                     }
                 }
                 else if (fadeStep == 1)
@@ -1744,11 +1753,12 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
             internetResponse response = new internetResponse();
             try
             {
-                var pingSender = new System.Net.NetworkInformation.Ping();
+                System.Net.NetworkInformation.PingReply reply;
                 // An ICMP echo to the pingHost setting. It blocks the calling thread, the UI thread
                 // here, until a reply or the default timeout. A network that drops ICMP is
                 // reported as offline.
-                var reply = pingSender.Send(alvonia.Properties.Settings.Default.pingHost);
+                using (var pingSender = new System.Net.NetworkInformation.Ping())
+                    reply = pingSender.Send(alvonia.Properties.Settings.Default.pingHost);
 
                 if (reply != null && reply.Status == System.Net.NetworkInformation.IPStatus.Success)
                 {

@@ -2,7 +2,7 @@
  * libuser32.dll.so and libGdi32.dll.so beside the assemblies (Mono probes lib<name>.so).
  * There is no window system menu here: GetSystemMenu hands back the window, EnableMenuItem
  * changes nothing. CreateRoundRectRgn builds a libgdiplus region, the handle that
- * Region.FromHrgn takes under Mono. */
+ * Region.FromHrgn takes (and copies) under Mono; DeleteObject frees it. */
 #include <stdint.h>
 #include <stddef.h>
 
@@ -13,6 +13,7 @@ extern int GdipAddPathArcI(GpPath *path, int x, int y, int width, int height, fl
 extern int GdipClosePathFigure(GpPath *path);
 extern int GdipCreateRegionPath(GpPath *path, GpRegion **region);
 extern int GdipDeletePath(GpPath *path);
+extern int GdipDeleteRegion(GpRegion *region);
 
 void *GetSystemMenu(void *hWnd, int bRevert) { return hWnd; }
 
@@ -33,3 +34,5 @@ void *CreateRoundRectRgn(int left, int top, int right, int bottom, int widthElli
     GdipDeletePath(path);
     return region;
 }
+
+int DeleteObject(void *object) { return GdipDeleteRegion(object) == 0; }
