@@ -6,7 +6,7 @@ set -e
 cd "$(dirname "$0")"
 dotnet build alvonia.sln -v q -nologo
 for target in "C:/Program Files/Weldavex/Dallatec Outlook AddIn/Images" "C:/Program Files/Weldavex/ZalneRia/Images"; do
-  mkdir -p "$target" && cp 002_alvonia/Images/Logo.* "$target/"
+  mkdir -p "$target" && cp alvonia/Images/Logo.* "$target/"
 done
 mono stubs/BookingServer/bin/Debug/net48/BookingServer.exe 5080 &
 trap "kill $!" EXIT
