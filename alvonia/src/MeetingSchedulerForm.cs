@@ -13,8 +13,6 @@ using System.Runtime.InteropServices;
 using System.Globalization;
 using TimeZoneConverter;
 using System.Threading;
-using System.Security.Policy;
-using static System.Net.WebRequestMethods;
 
 namespace alvonia
 {
@@ -389,10 +387,9 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
                     TextAlign = ContentAlignment.MiddleLeft,
                     Padding = new Padding(15, 0, 0, 0)
                 };
-                var tpmi = alvonia.Properties.Settings.Default.tPMI.ToString();
                 lblUsePMI = new Label
                 {
-                    Text = LResources.Label.UsePMI + " (" + tpmi + ")",
+                    Text = LResources.Label.UsePMI + " (" + alvonia.Properties.Settings.Default.tPMI + ")",
                     Location = new Point(15, 330),
                     Size = new Size(150, 20),
                     TextAlign = ContentAlignment.MiddleLeft,
@@ -965,11 +962,11 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
         private string generatePassword()
         {
             string passwordText = string.Empty;
-            string myString = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
+            string characters = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
             // Rejection sampling so every character is equally likely. With 62 characters, 256 %
             // 62 = 8, so limit = 248. Bytes 248–255 are redrawn, because keeping them would favour
             // the first 8 characters.
-            int limit = 256 - (256 % myString.Length);
+            int limit = 256 - (256 % characters.Length);
 
             using (var random = System.Security.Cryptography.RandomNumberGenerator.Create())
             {
@@ -981,8 +978,8 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
                     {
                         random.GetBytes(buffer);
                     } while (buffer[0] >= limit);
-                    int charLength = buffer[0] % myString.Length;
-                    passwordText += myString[charLength].ToString();
+                    int charIndex = buffer[0] % characters.Length;
+                    passwordText += characters[charIndex].ToString();
                 }
             }
 
@@ -1010,16 +1007,16 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
 
 
             // Default values
-            bool visibleWaitingroom = true;
+            bool waitingRoom = true;
             bool joinbeforehost = false;
             bool usePmi = false;
-            string endrecuramrr = string.Empty;
-            string SelectNumber = string.Empty;
-            int repeatinterval1 = 0;
-            int type = 0;
-            int Dayweek = 0;
-            int dayweekday = 0;
-            int monthlyday = 0;
+            string recurrenceEndDate = string.Empty;
+            string weeklyDays = string.Empty;
+            int repeatInterval = 0;
+            int recurrenceType = 0;
+            int monthlyWeek = 0;
+            int monthlyWeekDay = 0;
+            int monthlyDay = 0;
             // Start Time
             int year = dtpStartDate.Value.Year;
             int month = dtpStartDate.Value.Month;
@@ -1050,34 +1047,34 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
                 // is sent.
                 if (joinbeforehost)
                 {
-                    visibleWaitingroom = false;
+                    waitingRoom = false;
                 }
             }
 
-            bool useWaitingRoom = false;
+            bool muteUponEntry = false;
             // This value travels to scheduleMeeting as the payload's type. Only 8 makes
             // scheduleMeeting attach the recurrence block, so it must change together with the
             // check there.
-            int shedule_for_reminder = 2;
+            int meetingType = 2;
             if (chkRecurringMeeting.Checked == true)
             {
-                shedule_for_reminder = 8;
+                meetingType = 8;
                 // A recurring meeting never uses the personal meeting ID, even if the box is
                 // ticked.
                 usePmi = false;
             }
             else
             {
-                shedule_for_reminder = 2;
+                meetingType = 2;
             }
 
             if (chkRecurringMeeting.Checked == true)
             {
-                type = (int)cmbRecurrence.SelectedValue;
+                recurrenceType = (int)cmbRecurrence.SelectedValue;
                 
-                endrecuramrr = dtpEndDate.Value.ToString("yyyy-MM-ddTHH:mm:ss");
+                recurrenceEndDate = dtpEndDate.Value.ToString("yyyy-MM-ddTHH:mm:ss");
                 // The items are "1".."N" in order, so index + 1 equals the shown number.
-                repeatinterval1 = cmbRepeatEvery.SelectedIndex + 1;
+                repeatInterval = cmbRepeatEvery.SelectedIndex + 1;
                 
                 if ((int)cmbRecurrence.SelectedValue == 2) // weekly
                 {
@@ -1097,18 +1094,18 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
                     // result is an empty string.
                     if (dayNumbers.Length > 0) dayNumbers.Length--;
 
-                    SelectNumber = dayNumbers.ToString();
+                    weeklyDays = dayNumbers.ToString();
                 }
                 if ((int)cmbRecurrence.SelectedValue == 3) // Monthly
                 {
                     if (rbMonthDay.Checked)
                     {
-                        monthlyday = Convert.ToInt32(this.cmbMonthDay.Text); 
+                        monthlyDay = Convert.ToInt32(this.cmbMonthDay.Text); 
                     }
                     else
                     {
-                        Dayweek = (int)this.cmbMonthWeek.SelectedValue;
-                        dayweekday = (int)this.cmbMonthWeekDay.SelectedValue;
+                        monthlyWeek = (int)this.cmbMonthWeek.SelectedValue;
+                        monthlyWeekDay = (int)this.cmbMonthWeekDay.SelectedValue;
                     }
                 }
                
@@ -1122,20 +1119,20 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
                 cmbTimezone.Text,
                 duration,
                 txtPassword.Text,
-                shedule_for_reminder,
+                meetingType,
                 usePmi,
                 chkHostVideo.Checked,
                 chkParticipantVideo.Checked,
-                visibleWaitingroom,
+                waitingRoom,
                 joinbeforehost,
-                useWaitingRoom,
-                endrecuramrr,
-                repeatinterval1,
-                type,
-                SelectNumber,
-                Dayweek,
-                dayweekday,
-                monthlyday
+                muteUponEntry,
+                recurrenceEndDate,
+                repeatInterval,
+                recurrenceType,
+                weeklyDays,
+                monthlyWeek,
+                monthlyWeekDay,
+                monthlyDay
                 );
 
            // The Outlook appointment is created only on success. Error messages for the other
@@ -1174,12 +1171,10 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
                 using (handler)
                 using (var client = new HttpClient(handler))
                 {
-                    var tokenendpoint = ApiUriManager.TimeZone;
-
                     var request = new HttpRequestMessage
                     {
                         Method = HttpMethod.Get,
-                        RequestUri = new Uri(tokenendpoint)
+                        RequestUri = new Uri(ApiUriManager.TimeZone)
                     };
 
                     // Add the authorization token header
@@ -1221,9 +1216,9 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
                         case HttpStatusCode.Unauthorized:
                             // 401 and 403 also fall back to UTC, but keep the real status code in
                             // StatusCode so that case can be told apart from other failures.
-                            return GetDefaultTimeZone2(HttpStatusCode.Unauthorized);
+                            return GetDefaultTimeZone(HttpStatusCode.Unauthorized);
                         case HttpStatusCode.Forbidden:
-                            return GetDefaultTimeZone2(HttpStatusCode.Forbidden);
+                            return GetDefaultTimeZone(HttpStatusCode.Forbidden);
                         default:
                             return GetDefaultTimeZone(); // Return default value for unexpected status codes
                     }
@@ -1234,10 +1229,10 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
                 LogHelper.WriteLog("WebException: " + wex.Message);
                 System.Windows.Forms.MessageBox.Show("WebException: " + wex.Message);
             }
-            catch (System.Net.Sockets.SocketException sex)
+            catch (System.Net.Sockets.SocketException socketEx)
             {
-                LogHelper.WriteLog("SocketException: " + sex.Message);
-                System.Windows.Forms.MessageBox.Show("SocketException: " + sex.Message);
+                LogHelper.WriteLog("SocketException: " + socketEx.Message);
+                System.Windows.Forms.MessageBox.Show("SocketException: " + socketEx.Message);
             }
             catch (Exception ex)
             {
@@ -1266,7 +1261,7 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
                 StatusCode = HttpStatusCode.BadRequest
             };
         }
-        private static timeZone GetDefaultTimeZone2(HttpStatusCode statusCode)
+        private static timeZone GetDefaultTimeZone(HttpStatusCode statusCode)
         {
             return new timeZone
             {
@@ -1389,15 +1384,10 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
         /// </summary>
         private void SetDateTime()
         {
-            DateTime date = DateTime.UtcNow;
+            DateTime localdate = DateTime.UtcNow.AddMinutes(alvonia.Properties.Settings.Default.tUserTimeZoneOffset);
 
-            DateTime localdate = date.AddMinutes((double)alvonia.Properties.Settings.Default.tUserTimeZoneOffset);
-
-            string Hour = localdate.Hour.ToString("D2");
-            string Minute = localdate.Minute.ToString("D2");
-
-            cmbStartHour.SelectedItem = Hour;
-            cmbStartMinute.SelectedItem = Minute;
+            cmbStartHour.SelectedItem = localdate.Hour.ToString("D2");
+            cmbStartMinute.SelectedItem = localdate.Minute.ToString("D2");
             dtpStartDate.Value = localdate;
 
             RoundOffDateTime(localdate);
@@ -1412,7 +1402,7 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
         private void RoundOffDateTime(DateTime inDate)
         {
             int minsToAdd, remainingSecs, remainingMS;
-            DateTime MyActualDate;
+            DateTime roundedDate;
 
 
             // Minutes past the last quarter hour, 0–14.
@@ -1422,30 +1412,25 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
             else
                 minsToAdd = 15 - remainMins;
 
-            MyActualDate = inDate.AddMinutes(minsToAdd);
+            roundedDate = inDate.AddMinutes(minsToAdd);
             remainingSecs = inDate.Second;
 
-            MyActualDate = MyActualDate.AddSeconds(-remainingSecs);
+            roundedDate = roundedDate.AddSeconds(-remainingSecs);
 
             remainingMS = inDate.Millisecond;
-            MyActualDate = MyActualDate.AddMilliseconds(-remainingMS);
+            roundedDate = roundedDate.AddMilliseconds(-remainingMS);
 
-            dtpStartDate.Value = MyActualDate;
-            cmbStartHour.SelectedItem = MyActualDate.Hour.ToString("D2");
-            cmbStartMinute.SelectedItem = MyActualDate.Minute.ToString("D2");
+            dtpStartDate.Value = roundedDate;
+            cmbStartHour.SelectedItem = roundedDate.Hour.ToString("D2");
+            cmbStartMinute.SelectedItem = roundedDate.Minute.ToString("D2");
         }
 
         private void CmbTimezone_SelectedIndexChanged(object sender, EventArgs e)
         {
-            DateTime date = DateTime.UtcNow;
-
             // SelectedValue is the zone's userTimeZoneOffset, applied as minutes. For example, 330
             // turns a UtcNow of 04:00 into 09:30, which RoundOffDateTime then moves to 09:30 or to
             // the next quarter hour.
-            DateTime localdate = date.AddMinutes(Convert.ToDouble(cmbTimezone.SelectedValue)); //utc to user timezone1
-
-            string Hour = localdate.Hour.ToString("D2");
-            string Minute = localdate.Minute.ToString("D2");
+            DateTime localdate = DateTime.UtcNow.AddMinutes(Convert.ToDouble(cmbTimezone.SelectedValue));
             RoundOffDateTime(localdate);
         }
 
@@ -1471,17 +1456,16 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
        bool waiting_room,
        bool join_before_host,
        bool mute_upon_entry,
-       string enddatetome,
-       int repeatinterval,
-        int Type1,
-        string SelectNumber,
-        int Dayweek,
-        int dayweekday,
-        int monthlyday
+       string end_date_time,
+       int repeat_interval,
+        int recurrence_type,
+        string weekly_days,
+        int monthly_week,
+        int monthly_week_day,
+        int monthly_day
         )
         {
             ScheduledRes res = new ScheduledRes();
-            var scheduleMeeting = ApiUriManager.ScheduleMeeting;
 
             try
             {
@@ -1532,13 +1516,13 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
                         // service.
                         payload.recurrence = new spRecurrence
                         {
-                            end_date_time = enddatetome,
-                            repeat_interval = repeatinterval,
-                            type = Type1,
-                            weekly_days = SelectNumber,
-                            monthly_week = Dayweek,
-                            monthly_week_day = dayweekday,
-                            monthly_day = monthlyday
+                            end_date_time = end_date_time,
+                            repeat_interval = repeat_interval,
+                            type = recurrence_type,
+                            weekly_days = weekly_days,
+                            monthly_week = monthly_week,
+                            monthly_week_day = monthly_week_day,
+                            monthly_day = monthly_day
                         };
                     }
 
@@ -1546,7 +1530,7 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
                     var request = new HttpRequestMessage
                     {
                         Method = HttpMethod.Post,
-                        RequestUri = new Uri(scheduleMeeting),
+                        RequestUri = new Uri(ApiUriManager.ScheduleMeeting),
                         Content = new StringContent(json, Encoding.UTF8, "application/json")
                     };
 
@@ -1742,10 +1726,10 @@ int nLeftRect, int nTopRect, int nRightRect, int nBottomRect, int nWidthEllipse,
         
         private Microsoft.Office.Interop.Outlook.OlDaysOfWeek GetDayOfWeekMaskMonthly()
         {
-            int selectedIndex = (int)this.cmbMonthWeekDay.SelectedValue;
+            int dayNumber = (int)this.cmbMonthWeekDay.SelectedValue;
             // A number n from 1 to 7 becomes bit n-1 of OlDaysOfWeek: 1 gives olSunday (1), 7
             // gives olSaturday (64).
-            return (Microsoft.Office.Interop.Outlook.OlDaysOfWeek)(1 << (selectedIndex - 1));
+            return (Microsoft.Office.Interop.Outlook.OlDaysOfWeek)(1 << (dayNumber - 1));
         }
 
         public static internetResponse IsInternetConnected()
