@@ -73,9 +73,8 @@ namespace CustomActionCleanup
 
         private void DeleteKeyIfExists(RegistryHive hive, string subKeyPath, string logPath)
         {
-            bool deleted = false;
             // Try 64-bit view
-            deleted = TryDeleteKey(hive, RegistryView.Registry64, subKeyPath, logPath);
+            bool deleted = TryDeleteKey(hive, RegistryView.Registry64, subKeyPath, logPath);
             // If on 64-bit OS, also try 32-bit view
             if (!deleted && Environment.Is64BitOperatingSystem)
             {

@@ -347,9 +347,7 @@ namespace alvonia
                             txtUsername.Enabled = false;
                             txtPassword.Enabled = false;
                             btnLogin.Enabled = false;
-                            IntPtr hWnd = this.Handle;
-                            IntPtr hMenu = GetSystemMenu(hWnd, false);
-                            EnableMenuItem(hMenu, SC_CLOSE, MF_GRAYED);
+                            EnableMenuItem(GetSystemMenu(Handle, false), SC_CLOSE, MF_GRAYED);
 
                             PasswordResetForm passwordResetForm = new PasswordResetForm(loginResponse.user.email, loginResponse.user.contractRef,this);
                             if (passwordResetForm.ShowDialog() == DialogResult.OK)
@@ -368,9 +366,7 @@ namespace alvonia
                                     txtUsername.Enabled = true;
                                     txtPassword.Enabled = true;
                                     btnLogin.Enabled = true;
-                                    IntPtr hWnd1 = this.Handle;
-                                    IntPtr hMenu1 = GetSystemMenu(hWnd1, false);
-                                    EnableMenuItem(hMenu1, SC_CLOSE, MF_ENABLED);
+                                    EnableMenuItem(GetSystemMenu(Handle, false), SC_CLOSE, MF_ENABLED);
                                 }
                                 return;
                             }
